@@ -1,0 +1,52 @@
+using GameFramework;
+using GameFramework.Event;
+using GameFramework.Resource;
+
+namespace MILELOR
+{
+    /// <summary>
+    /// 暂停下载事件
+    /// </summary>
+    public sealed class PauseDownloadEvent : GameEventArgs
+    {
+        public static readonly int EventId = typeof(PauseDownloadEvent).GetHashCode();
+
+        public PauseDownloadEvent()
+        {
+            // 0 is the reset value, matching what Clear writes.
+            SerialId = 0;
+        }
+        /// <summary>
+        /// 获取事件编号。
+        /// </summary>
+        public override int Id
+        {
+            get
+            {
+                return EventId;
+            }
+        }
+        public int SerialId
+        {
+            get;
+            private set;
+        }
+
+        public static PauseDownloadEvent Create(int SerialId)
+        {
+            // SerialId is set on every Create, and Clear zeroes it when the instance returns to
+            // the pool, so no old id carries over.
+            PauseDownloadEvent evt = ReferencePool.Acquire<PauseDownloadEvent>();
+            evt.SerialId = SerialId;
+            return evt;
+        }
+
+            /// <summary>
+            /// 清理事件。
+            /// </summary>
+            public override void Clear()
+        {
+            SerialId = 0;
+        }
+    }
+}
