@@ -1,7 +1,5 @@
 using GameFramework;
 using GameFramework.Event;
-using GameFramework.ObjectPool;
-using GameFramework.Resource;
 using Microsoft.Win32;
 using System;
 using System.IO;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameFramework.Resource;
 using UnityGameFramework.Runtime;
 
 namespace MILELOR

@@ -1,6 +1,5 @@
 using GameFramework;
 using GameFramework.Event;
-using GameFramework.Resource;
 
 namespace MILELOR
 {

@@ -2,7 +2,6 @@ using GameFramework.Event;
 using GameFramework.Procedure;
 using UnityEngine;
 using UnityGameFramework.Runtime;
-using UnityEngine.Networking;
 using GameFramework;
 using System;
 using System.IO;

@@ -6,7 +6,6 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine.Events;
 using UnityGameFramework.Runtime;
-using Random = UnityEngine.Random;
 
 namespace MILELOR
 {
@@ -302,7 +301,7 @@ namespace MILELOR
                 return;
             }
 
-            if (ne.State == CheckVersionEvent.EnCheckVersionState.Start)
+            if (ne.State == CheckVersionEvent.EnCheckVersionState.Init)
             {
                 SetButtonState(EnumButtonState.CheckVersion);
                 
