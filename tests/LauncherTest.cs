@@ -33,6 +33,7 @@ namespace MILELOR.Tests
         public virtual void Dispose()
         {
             EngineHost.Unload();
+            Directory.Delete(Root, true);
         }
 
         protected string Store => Application.dataPath;

@@ -12,15 +12,11 @@ namespace GameFramework.Fsm
     }
 
     /// <summary>
-    /// A state of a machine owned by T. The machine calls OnInit once when it is built, OnEnter and
-    /// OnLeave around each stay, and OnUpdate each frame while the state is current.
+    /// A state of a machine owned by T. The machine calls OnEnter and OnLeave around each stay,
+    /// and OnUpdate each frame while the state is current.
     /// </summary>
     public abstract class FsmState<T> where T : class
     {
-        protected internal virtual void OnInit(IFsm<T> fsm)
-        {
-        }
-
         protected internal virtual void OnEnter(IFsm<T> fsm)
         {
         }
@@ -52,11 +48,6 @@ namespace GameFramework.Fsm
             foreach (FsmState<T> state in states)
             {
                 m_States.Add(state.GetType(), state);
-            }
-
-            foreach (FsmState<T> state in states)
-            {
-                state.OnInit(this);
             }
         }
 

@@ -14,7 +14,5 @@ namespace GameFramework.UI
         /// The first open form loaded from the asset, or null.
         /// </summary>
         IUIForm GetUIForm(string uiFormAssetName);
-
-        IUIForm[] GetAllUIForms();
     }
 }

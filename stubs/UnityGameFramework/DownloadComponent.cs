@@ -10,7 +10,7 @@ namespace UnityGameFramework.Runtime
     /// <summary>
     /// Bytes go to path + ".download", which is renamed to the path once complete. A download
     /// resumes from that file's length with a Range request: 206 appends, a plain 200 starts the
-    /// file over. Events: DownloadStart when the answer comes, DownloadUpdate about ten times a
+    /// file over. Events: DownloadUpdate about ten times a
     /// second while bytes come, then DownloadSuccess or DownloadFailure.
     /// </summary>
     public sealed class DownloadComponent : GameFrameworkComponent

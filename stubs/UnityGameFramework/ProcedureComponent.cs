@@ -55,7 +55,6 @@ namespace UnityGameFramework.Runtime
                 return;
             }
 
-            // Each procedure's OnInit runs here.
             m_ProcedureManager = new ProcedureManager(procedures);
         }
 

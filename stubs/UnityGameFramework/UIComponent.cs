@@ -208,11 +208,6 @@ namespace UnityGameFramework.Runtime
             {
                 return Forms.Find(uiForm => uiForm.UIFormAssetName == uiFormAssetName);
             }
-
-            public IUIForm[] GetAllUIForms()
-            {
-                return Forms.ToArray();
-            }
         }
     }
 }
