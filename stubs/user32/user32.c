@@ -6,18 +6,9 @@
 #define GWL_STYLE (-16)
 #define WS_MINIMIZE 0x20000000
 #define WS_VISIBLE 0x10000000
-#define WS_MAXIMIZE 0x01000000
 #define WS_OVERLAPPEDWINDOW 0x00CF0000
 
-#define SW_HIDE 0
-#define SW_SHOWNORMAL 1
 #define SW_SHOWMINIMIZED 2
-#define SW_SHOWMAXIMIZED 3
-#define SW_SHOWNOACTIVATE 4
-#define SW_MINIMIZE 6
-#define SW_SHOWMINNOACTIVE 7
-#define SW_RESTORE 9
-#define SW_FORCEMINIMIZE 11
 
 /* The player window: a handle that is never 0, shown with a normal frame. */
 static void *const window = (void *)(intptr_t)0x10010;
@@ -63,42 +54,15 @@ int32_t SetWindowLong(void *hWnd, int32_t nIndex, int32_t dwNewLong)
     return previous;
 }
 
-/* As Windows does, a minimize sets WS_MINIMIZE in the style and a restore clears it. Returns
-   whether the window was visible before. */
+/* As Windows does, a minimize sets WS_MINIMIZE in the style. Returns whether the window was
+   visible before. */
 int32_t ShowWindow(void *hWnd, int32_t nCmdShow)
 {
     char line[160];
-    int32_t wasVisible = (style & WS_VISIBLE) != 0;
-    if (hWnd != window)
+    int32_t wasVisible = hWnd == window && (style & WS_VISIBLE) != 0;
+    if (hWnd == window && nCmdShow == SW_SHOWMINIMIZED)
     {
-        wasVisible = 0;
-    }
-    else if (nCmdShow == SW_HIDE)
-    {
-        style &= ~WS_VISIBLE;
-    }
-    else
-    {
-        style |= WS_VISIBLE;
-        switch (nCmdShow)
-        {
-        case SW_SHOWMINIMIZED:
-        case SW_MINIMIZE:
-        case SW_SHOWMINNOACTIVE:
-        case SW_FORCEMINIMIZE:
-            style = (style | WS_MINIMIZE) & ~WS_MAXIMIZE;
-            break;
-        case SW_SHOWMAXIMIZED:
-            style = (style | WS_MAXIMIZE) & ~WS_MINIMIZE;
-            break;
-        case SW_SHOWNORMAL:
-        case SW_SHOWNOACTIVATE:
-        case SW_RESTORE:
-            style &= ~(WS_MINIMIZE | WS_MAXIMIZE);
-            break;
-        default:
-            break;
-        }
+        style |= WS_MINIMIZE;
     }
     snprintf(line, sizeof line, "user32: ShowWindow(%p, %d) -> %d, style 0x%08x%s", hWnd, (int)nCmdShow, (int)wasVisible, (unsigned)style, (style & WS_MINIMIZE) ? " minimized" : "");
     say(line);
