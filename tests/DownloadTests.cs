@@ -111,8 +111,7 @@ namespace MILELOR.Tests
             Assert.Contains("1.0.7", Text("tipText"));
 
             Click("funcButton");
-            RunUntil(() => File.Exists(Path.Combine(game, "started.txt")));
-            RunUntil(() => new FileInfo(Path.Combine(game, "started.txt")).Length > 0);
+            RunUntil(() => File.Exists(Path.Combine(game, "started.txt")) && new FileInfo(Path.Combine(game, "started.txt")).Length > 0);
             Assert.Equal(game, File.ReadAllText(Path.Combine(game, "started.txt")));
         }
 

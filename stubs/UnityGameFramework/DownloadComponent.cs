@@ -128,12 +128,6 @@ namespace UnityGameFramework.Runtime
             string tempPath = task.DownloadPath + ".download";
             try
             {
-                string directory = Path.GetDirectoryName(task.DownloadPath);
-                if (!string.IsNullOrEmpty(directory))
-                {
-                    Directory.CreateDirectory(directory);
-                }
-
                 using (FileStream fileStream = new FileStream(tempPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read))
                 {
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(task.DownloadUri);

@@ -45,18 +45,9 @@ namespace UnityGameFramework.Runtime
             }
         }
 
-        private void Update()
-        {
-            // With a procedure component, the dispatch runs from its Update, right before the
-            // procedure's, whatever order the two components update in.
-            if (GameEntry.GetComponent<ProcedureComponent>() == null)
-            {
-                DispatchEvents();
-            }
-        }
-
         /// <summary>
-        /// Hands every queued event to its handlers, events fired meanwhile included.
+        /// Hands every queued event to its handlers, events fired meanwhile included. The procedure
+        /// component calls it each frame, right before the procedure's update.
         /// </summary>
         internal void DispatchEvents()
         {
