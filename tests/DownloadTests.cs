@@ -222,6 +222,7 @@ namespace MILELOR.Tests
             Assert.IsType<ProcedureLoop>(Procedure);
             Assert.False(File.Exists(data));
             Assert.Equal("开始游戏", Title);
+            Assert.Equal("所需空间：" + SystemUtility.GetByteLengthString(m_Server.Package.Length), Text("requireSpaceLabel"));
         }
     }
 }

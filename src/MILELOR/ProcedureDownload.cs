@@ -68,6 +68,8 @@ namespace MILELOR
             base.OnEnter(procedureOwner);
             DownloadState = GameEntry.BuiltinData.RefreshDownloadState();
             checkState = DownloadCheckState.Continue;
+            GameEntry.BuiltinData.FileLength = GameEntry.BuiltinData.VersionInfoData.GamePackageLength;
+            GameEntry.Event.Fire(this, FileLengthEvent.Create());
             if (DownloadState == EnDownloadState.Done)
             {
                 checkState = DownloadCheckState.Done;
@@ -81,13 +83,11 @@ namespace MILELOR
             isDownloading = false;
             complete = false;
             directoryError = false;
-            GameEntry.BuiltinData.FileLength = GameEntry.BuiltinData.VersionInfoData.GamePackageLength;
             TotalContentLength = GameEntry.BuiltinData.FileLength;
             // An unfinished download shows the part already on disk until it is resumed.
             CurrentContentLength = DownloadState == EnDownloadState.UnDone ? GameEntry.BuiltinData.PreDownloadLength : 0;
             DownloadSpeed = 0f;
 
-            GameEntry.Event.Fire(this, FileLengthEvent.Create());
             GameEntry.Event.Fire(this, CheckDownloadStateEvent.Create(DownloadState));
 
             GameEntry.Event.Subscribe(OpenUIFormSuccessEventArgs.EventId, OnOpenUIFormSuccess);
