@@ -49,7 +49,7 @@ namespace MILELOR.Tests
             using (ZipOutputStream zip = new ZipOutputStream(memory))
             {
                 zip.PutNextEntry(new ZipEntry("OBSAVIA/"));
-                foreach (Tuple<string, byte[]> entry in new[] { Tuple.Create("OBSAVIA/Game.exe", game), Tuple.Create("OBSAVIA/data.bin", data), Tuple.Create("../outside.txt", data) })
+                foreach (Tuple<string, byte[]> entry in new[] { Tuple.Create("OBSAVIA/Game.exe", game), Tuple.Create("OBSAVIA/Data/data.bin", data), Tuple.Create("../outside.txt", data) })
                 {
                     zip.PutNextEntry(new ZipEntry(entry.Item1));
                     zip.Write(entry.Item2, 0, entry.Item2.Length);
@@ -103,7 +103,7 @@ namespace MILELOR.Tests
             Assert.Equal(0, GameEntry.Setting.GetInt(Constant.Setting.DownloadingVersion));
             Assert.Contains("TDAnalytics.Track yxdl_install", log.ToString());
             string game = Path.Combine(InstallFolder, "OBSAVIA");
-            Assert.Equal(300000, new FileInfo(Path.Combine(game, "data.bin")).Length);
+            Assert.Equal(300000, new FileInfo(Path.Combine(game, "Data", "data.bin")).Length);
             Assert.False(File.Exists(Path.Combine(Store, "OBSAVIA", "outside.txt")));
             Assert.Equal(107, GameEntry.Setting.GetInt(Constant.Setting.DecompressVersion));
             Assert.Equal(Path.Combine(game, "Game.exe"), GameEntry.Setting.GetString(Constant.Setting.ExeFile));
@@ -197,10 +197,23 @@ namespace MILELOR.Tests
             RunUntilDownloaded();
         }
 
-        [Fact]
-        public void ACorruptArchiveClearsBothStatesAndGoesBackToTheDownload()
+        /// <summary>
+        /// No archive at all fails while the entries are counted; an archive whose first file has
+        /// a damaged block fails while that file is written.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ACorruptArchiveClearsBothStatesAndGoesBackToTheDownload(bool damagedFile)
         {
-            m_Server.Package = new byte[5000];
+            m_Server.Package = damagedFile ? (byte[])s_Package.Value.Clone() : new byte[5000];
+            if (damagedFile)
+            {
+                // The game's data starts after its local header's 30 bytes, name and extra field; a
+                // first byte of 0xFF names a deflate block type that does not exist.
+                int header = (int)new ZipFile(new MemoryStream(s_Package.Value)).GetEntry("OBSAVIA/Game.exe").Offset;
+                m_Server.Package[header + 30 + BitConverter.ToUInt16(m_Server.Package, header + 26) + BitConverter.ToUInt16(m_Server.Package, header + 28)] = 0xFF;
+            }
             StartWithPackage();
             Click("funcButton");
 
@@ -215,7 +228,7 @@ namespace MILELOR.Tests
             StartWithPackage();
             Click("funcButton");
             RunUntilDownloaded();
-            string data = Path.Combine(InstallFolder, "OBSAVIA", "data.bin");
+            string data = Path.Combine(InstallFolder, "OBSAVIA", "Data", "data.bin");
             File.Delete(data);
 
             Restart();

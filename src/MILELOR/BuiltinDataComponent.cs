@@ -153,10 +153,9 @@ namespace MILELOR
 
         public void SetVersionInfo(byte[] versionInfoBytes)
         {
-            // Encoding.Default is the system ANSI code page on .NET Framework, so non-ASCII text
-            // in the JSON decodes according to the machine's locale. If parsing fails, the
-            // previous VersionInfoData is kept.
-            VersionInfo versionInfoData = Utility.Json.ToObject<VersionInfo>(Encoding.Default.GetString(versionInfoBytes));
+            // The JSON is read as UTF-8 on every machine, with a leading byte-order mark dropped.
+            // If parsing fails, the previous VersionInfoData is kept.
+            VersionInfo versionInfoData = Utility.Json.ToObject<VersionInfo>(Encoding.UTF8.GetString(versionInfoBytes).TrimStart('\uFEFF'));
             if (versionInfoData == null)
             {
                 Log.Error("Parse VersionInfo failure.");

@@ -66,6 +66,8 @@ namespace MILELOR
 
         private const float checkInterval = 2f;
         private float elapseTime;
+        // The part of elapseTime that the head start in OnEnter adds and that did not pass.
+        private float elapseHeadStart;
         private long checkLength;
         private bool _isDecompressError;
 
@@ -134,6 +136,7 @@ namespace MILELOR
             // Starting 0.5 s short of the interval makes the first speed reading come after about
             // 0.5 s instead of 2 s.
             elapseTime = checkInterval - 0.5f;
+            elapseHeadStart = elapseTime;
             checkLength = 0;
             DecompressSpeed = 0f;
             _isDecompressError = false;
@@ -164,8 +167,9 @@ namespace MILELOR
             {
                 // Bytes per second over the last window; for example 8,000,000 bytes unpacked in
                 // 2.0 s gives a speed of 4,000,000.
-                DecompressSpeed = (DecompressLength - checkLength) / elapseTime;
+                DecompressSpeed = (DecompressLength - checkLength) / (elapseTime - elapseHeadStart);
                 elapseTime = 0f;
+                elapseHeadStart = 0f;
                 checkLength = DecompressLength;
             }
 
@@ -293,6 +297,9 @@ namespace MILELOR
 
                                 if (zipEntry.IsFile)
                                 {
+                                    // An archive need not list a file's folders as entries of
+                                    // their own.
+                                    Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                                     // An existing file is deleted first, so a file that cannot be
                                     // deleted stops the whole unpack.
                                     if (File.Exists(filePath))
@@ -317,8 +324,6 @@ namespace MILELOR
                 catch (ZipException exception)
                 {
                     Log.Error("解压异常 " + exception.Message);
-                    // Only archive format errors set the flag that starts a new download; other
-                    // exceptions are logged below and set neither flag.
                     _isDecompressError = true;
                     throw;
                 }
@@ -334,6 +339,9 @@ namespace MILELOR
             catch (Exception ex)
             {
                 Log.Error("解压文件异常 " + ex.Message);
+                // Any failure, not only an archive format error, clears both states and starts a
+                // new download, so OnUpdate never waits for an unpack that has stopped.
+                _isDecompressError = true;
             }
         }
 
@@ -427,6 +435,7 @@ namespace MILELOR
             {
                 Log.Info("读文件异常 " + filePath);
                 Log.Error(e.Message);
+                throw;
             }
             finally
             {

@@ -30,6 +30,10 @@ namespace MILELOR
         protected override void OnInit(object userData)
         {
             base.OnInit(userData);
+            // The text typed into the labels is kept as a format string once, when the form is
+            // created, so the labels must hold the placeholders used below.
+            descriptionTextFormat = descriptionText.text;
+            timeTextFormat = timeText.text;
         }
 
         protected override void OnClose(bool isShutdown, object userData)
@@ -40,10 +44,6 @@ namespace MILELOR
         protected override void OnOpen(object userData)
         {
             base.OnOpen(userData);
-            // The text typed into the labels is kept as a format string, so the labels must hold
-            // the placeholders used below.
-            descriptionTextFormat = descriptionText.text;
-            timeTextFormat = timeText.text;
             procedure = (ProcedureDecompress)userData;
             cachedDecompressFileNum = 0;
             cachedDecompressLength = 0;

@@ -34,11 +34,17 @@ namespace MILELOR
 
         private ProcedureDownload procedureDownload = null;
 
+        protected override void OnInit(object userData)
+        {
+            base.OnInit(userData);
+            // The label texts are kept as format strings once, when the form is created.
+            detailTextFormat = detailText.text;
+            leftTimeTextFormat = leftTimeText.text;
+        }
+
         protected override void OnOpen(object userData)
         {
             base.OnOpen(userData);
-            detailTextFormat = detailText.text;
-            leftTimeTextFormat = leftTimeText.text;
             cachedContentLength = 0;
             cachedTotalContentLength = 0;
             cachedDownloadSpeed = 0;

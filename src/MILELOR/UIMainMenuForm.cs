@@ -64,6 +64,25 @@ namespace MILELOR
         {
             base.OnInit(userData);
             
+            // The label texts are taken as format strings once, when the form is created, so they
+            // must hold the placeholders used below.
+            emptySpaceLabelFormat = emptySpaceLabel.text;
+            requireSpaceLabelFormat = requireSpaceLabel.text;
+            tipTextFormat = tipText.text;
+
+            // Listeners are added once per form instance, so a reopened form keeps one listener
+            // per button.
+            closeButton.onClick.AddListener(() =>
+            {
+                Application.Quit();
+            });
+            collapseButton.onClick.AddListener(() =>
+            {
+                GameEntry.Event.Fire(this, HideEvent.Create());
+            });
+
+            pathButton.onClick.AddListener(OnPathButton);
+            funcButton.onClick.AddListener(OnFuncButtonClick);  
         }
 
         protected override void OnClose(bool isShutdown, object userData)
@@ -77,30 +96,10 @@ namespace MILELOR
         {
             base.OnOpen(userData);
 
-            // The label texts are taken as format strings when the form opens, so they must hold
-            // the placeholders used below.
-            emptySpaceLabelFormat = emptySpaceLabel.text;
-            requireSpaceLabelFormat = requireSpaceLabel.text;
-            tipTextFormat = tipText.text;
-
-            // Listeners are added on every open, so a reopened form gets one more listener per
-            // button each time.
-            closeButton.onClick.AddListener(() =>
-            {
-                Application.Quit();
-            });
-            collapseButton.onClick.AddListener(() =>
-            {
-                GameEntry.Event.Fire(this, HideEvent.Create());
-            });
-
-            pathButton.onClick.AddListener(OnPathButton);
             // Setting the path label also reads free space and redraws the space warning.
             UpdatePathLabel(GameEntry.BuiltinData.StoreDirectory);
 
             SubscribeEvent();
-         
-            funcButton.onClick.AddListener(OnFuncButtonClick);  
             
             DoToweenPlay(AnimWinOpen);
         }
