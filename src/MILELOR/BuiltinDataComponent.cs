@@ -81,11 +81,11 @@ namespace MILELOR
             _defaultStoreDirectory = "D:/Games";
             // Free space on the default drive decides the default. Below 3 GiB (3 * 1024^3 =
             // 3,221,225,472 bytes), the app's data folder is used instead.
-            long filePathSize = SystemUtility.GetHardDiskFreeSpace(_defaultStoreDirectory);
-            Log.Info("Free Space: " + filePathSize + " " + SystemUtility.GetByteLengthString(filePathSize));
+            long freeSpace = SystemUtility.GetHardDiskFreeSpace(_defaultStoreDirectory);
+            Log.Info("Free Space: " + freeSpace + " " + SystemUtility.GetByteLengthString(freeSpace));
             // The final 1024L makes the last step a long multiplication. 3 * 1024 * 1024 =
             // 3,145,728 still fits in an int, but the full 3 GiB would not.
-            if (filePathSize < 3 * 1024 * 1024 * 1024L)
+            if (freeSpace < 3 * 1024 * 1024 * 1024L)
             {
                 _defaultStoreDirectory = Application.dataPath;
             }
@@ -96,7 +96,7 @@ namespace MILELOR
             PreDownloadLength = 0;
 
             // The registry gets the current paths, which already honour a saved StorePath setting.
-            WriteRegister();
+            WriteRegistry();
         }
 
         public string StoreDirectory
@@ -269,13 +269,13 @@ namespace MILELOR
             Log.Info("清除下载文件及状态");
             bool result = true;
 
-            string tempFileDirectory = DownloadDirectory;
-            if (Directory.Exists(tempFileDirectory))
+            string downloadDirectory = DownloadDirectory;
+            if (Directory.Exists(downloadDirectory))
             {
-                Log.Info("删除前次下载目录 " + tempFileDirectory);
+                Log.Info("删除前次下载目录 " + downloadDirectory);
                 try
                 {
-                    Directory.Delete(tempFileDirectory, true);
+                    Directory.Delete(downloadDirectory, true);
                 }
                 catch (Exception e) 
                 {
@@ -300,9 +300,9 @@ namespace MILELOR
             ClearDownloadState();
             ClearDecompressState();
 
-            // Must be set before WriteRegister, which builds its paths from StoreDirectory.
+            // Must be set before WriteRegistry, which builds its paths from StoreDirectory.
             GameEntry.Setting.SetString(Constant.Setting.StorePath, path);
-            WriteRegister();
+            WriteRegistry();
             GameEntry.Setting.Save();
         }
 
@@ -315,13 +315,13 @@ namespace MILELOR
             // Returns true if the folder already exists or was created. On failure it fires
             // DirectoryErrorEvent and returns false.
             bool result = true;
-            string tempFileDirectory = DownloadDirectory;
-            if (!Directory.Exists(tempFileDirectory))
+            string downloadDirectory = DownloadDirectory;
+            if (!Directory.Exists(downloadDirectory))
             {
                 try
                 {
-                    Log.Info("创建下载目录 " + tempFileDirectory);
-                    Directory.CreateDirectory(tempFileDirectory);
+                    Log.Info("创建下载目录 " + downloadDirectory);
+                    Directory.CreateDirectory(downloadDirectory);
                 }
                 catch (Exception e)
                 {
@@ -373,17 +373,17 @@ namespace MILELOR
         /// Writes both folder paths under HKCU. Errors are logged and rethrown, so Init and
         /// ChangeStoreDirectory fail with them.
         /// </summary>
-        private void WriteRegister()
+        private void WriteRegistry()
         {
-            RegistryKey localMachine = Registry.CurrentUser;
+            RegistryKey currentUser = Registry.CurrentUser;
             RegistryKey software = null;
             try
             {
                 // Opened writable because SetValue needs write access.
-                software = localMachine.OpenSubKey(_registryKey, true);//获得目标软件节点
+                software = currentUser.OpenSubKey(_registryKey, true);//获得目标软件节点
                 if (software == null)
                 {
-                    software = localMachine.CreateSubKey(_registryKey);      //否则，创建该节点
+                    software = currentUser.CreateSubKey(_registryKey);      //否则，创建该节点
                     if (software == null)
                     {
                         Log.Error("创建注册表失败");
@@ -406,7 +406,7 @@ namespace MILELOR
             finally
             {
                 //关闭节点
-                localMachine.Close();
+                currentUser.Close();
                 // software is still null here if OpenSubKey threw.
                 software?.Close();
             }

@@ -31,12 +31,12 @@ namespace MILELOR
             private set;
         }
 
-        public static PauseDownloadEvent Create(int SerialId)
+        public static PauseDownloadEvent Create(int serialId)
         {
             // SerialId is set on every Create, and Clear zeroes it when the instance returns to
             // the pool, so no old id carries over.
             PauseDownloadEvent evt = ReferencePool.Acquire<PauseDownloadEvent>();
-            evt.SerialId = SerialId;
+            evt.SerialId = serialId;
             return evt;
         }
 

@@ -19,14 +19,14 @@ namespace MILELOR
         }
         
         private CheckVersionState state;
-        private float checkInterval;
-        private int retryTime;
+        private float elapseTime;
+        private int retryCount;
         
         protected override void OnEnter(GameFramework.Fsm.IFsm<IProcedureManager> procedureOwner)
         {
             base.OnEnter(procedureOwner);
-            checkInterval = 0;
-            retryTime = 0;
+            elapseTime = 0;
+            retryCount = 0;
             // Subscribing before the request goes out means a reply that arrives at once is still
             // caught.
             GameEntry.Event.Subscribe(UnityGameFramework.Runtime.WebRequestSuccessEventArgs.EventId, OnWebRequestSuccess);
@@ -60,12 +60,12 @@ namespace MILELOR
             {
                 // Only the failed state counts time, so a request still in flight never triggers a
                 // duplicate.
-                checkInterval += elapseSeconds;
-                if (checkInterval > 5)
+                elapseTime += elapseSeconds;
+                if (elapseTime > 5)
                 {
-                    checkInterval = 0;
-                    retryTime++;
-                    Log.Info($"请求版本信息失败，重试次数:{retryTime}");
+                    elapseTime = 0;
+                    retryCount++;
+                    Log.Info($"请求版本信息失败，重试次数:{retryCount}");
                     // RequestVersionInfo sets the state back to CheckVersion, so at most one retry
                     // is pending at a time.
                     RequestVersionInfo();

@@ -35,7 +35,7 @@ namespace MILELOR
         /// </summary>
         private bool complete;
         private UIForm uiForm;
-        private int lastVersion;
+        private int currentVersion;
         private string downloadFilePath;
         private string installationDirectory;
         private string exeFilePath;
@@ -75,7 +75,7 @@ namespace MILELOR
         {
             base.OnEnter(procedureOwner);
             //检查是否已经解压过，需要在ClearDownloadState和ClearDecompressState函数之前
-            lastVersion = GameEntry.BuiltinData.VersionInfoData.VersionInternal;
+            currentVersion = GameEntry.BuiltinData.VersionInfoData.VersionInternal;
             downloadFilePath = GameEntry.BuiltinData.DownloadFilePath;
 
             int decompressVersion = GameEntry.Setting.GetInt(Constant.Setting.DecompressVersion, 0);
@@ -86,7 +86,7 @@ namespace MILELOR
             // was recorded.
             if (decompressVersion > 0)
             {
-                if (decompressVersion == lastVersion)
+                if (decompressVersion == currentVersion)
                 {
                     // A matching version alone is not enough; the exe recorded last time must
                     // still be on disk.
@@ -189,7 +189,7 @@ namespace MILELOR
                 Log.Info("全部解压完成");
                 // The version and exe path are saved only after a full unpack, so an interrupted
                 // run is not taken as finished on the next start.
-                GameEntry.Setting.SetInt(Constant.Setting.DecompressVersion, lastVersion);
+                GameEntry.Setting.SetInt(Constant.Setting.DecompressVersion, currentVersion);
                 GameEntry.Setting.SetString(Constant.Setting.ExeFile, exeFilePath);
                 GameEntry.Setting.Save();
 
@@ -262,7 +262,7 @@ namespace MILELOR
 
                         // The trailing separator stops a sibling folder such as "Game2" from
                         // passing the prefix test meant for "Game".
-                        string installationFullPath = GetDirectoryRoot(installationDirectory);
+                        string installationFullPath = GetFullDirectoryPath(installationDirectory);
                         using (ZipInputStream zipInputStream = new ZipInputStream(fileStream))
                         {
                             ZipEntry zipEntry = null;
@@ -271,7 +271,7 @@ namespace MILELOR
                                 string filePath = Path.Combine(installationDirectory, zipEntry.Name);
                                 // Entries whose names resolve outside the install folder, for
                                 // example through "..", are skipped and not written.
-                                if (!GetDirectoryRoot(filePath).StartsWith(installationFullPath, StringComparison.OrdinalIgnoreCase))
+                                if (!GetFullDirectoryPath(filePath).StartsWith(installationFullPath, StringComparison.OrdinalIgnoreCase))
                                 {
                                     Log.Warning("压缩包条目路径超出解压目录，已跳过 " + zipEntry.Name);
                                     continue;
@@ -345,7 +345,7 @@ namespace MILELOR
             }
         }
 
-        private static string GetDirectoryRoot(string path)
+        private static string GetFullDirectoryPath(string path)
         {
             string fullPath = Path.GetFullPath(path);
             // Trims any trailing separators and adds exactly one, so "C:\A" and "C:\A\" give the
@@ -404,20 +404,20 @@ namespace MILELOR
                 fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
                 //每次读取不超过2048字节
                 int length = 0;
-                long BytePerDataWrite = 0;
+                long unflushedLength = 0;
                 byte[] bytes = new byte[2048];
                 while ((length = zipInputStream.Read(bytes, 0, bytes.Length)) > 0)
                 {
                     fileStream.Write(bytes, 0, length);
 
-                    BytePerDataWrite += length;
+                    unflushedLength += length;
                     DecompressLength += length;
                     // Flushes after a short read, which usually ends an entry, or once 1 MiB
                     // (1048576 bytes) has been written since the last flush.
-                    if (length < bytes.Length || BytePerDataWrite >= 1048576)
+                    if (length < bytes.Length || unflushedLength >= 1048576)
                     {
                         fileStream.Flush();
-                        BytePerDataWrite = 0;
+                        unflushedLength = 0;
                     }
                 }
 

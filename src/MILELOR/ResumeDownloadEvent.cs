@@ -33,12 +33,12 @@ namespace MILELOR
             private set;
         }
 
-        public static ResumeDownloadEvent Create(int SerialId)
+        public static ResumeDownloadEvent Create(int serialId)
         {
             // Instances come from the reference pool and go back to it after dispatch; Clear
             // resets SerialId so a reused instance never carries an old value.
             ResumeDownloadEvent e = ReferencePool.Acquire<ResumeDownloadEvent>();
-            e.SerialId = SerialId;
+            e.SerialId = serialId;
             return e;
         }
 

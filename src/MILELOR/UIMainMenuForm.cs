@@ -88,7 +88,7 @@ namespace MILELOR
         protected override void OnClose(bool isShutdown, object userData)
         {
             // The close tween starts before the form is closed by the base class.
-            DoToweenPlay(AnimWinClose);
+            DOTweenPlay(AnimWinClose);
             base.OnClose(isShutdown, userData);
         }
 
@@ -101,7 +101,7 @@ namespace MILELOR
 
             SubscribeEvent();
             
-            DoToweenPlay(AnimWinOpen);
+            DOTweenPlay(AnimWinOpen);
         }
        
 
@@ -209,13 +209,13 @@ namespace MILELOR
                 || state == EnumButtonState.Error;
         }
 
-        private void EnablePathButton(bool tag)
+        private void EnablePathButton(bool enable)
         {
-            Log.Info($"EnablePathButton {tag}");
-            pathButton.gameObject.SetActive(tag);
-            pathButton.enabled = tag;
-            pathButton.interactable = tag;
-            pathButton.transform.parent.gameObject.SetActive(tag);
+            Log.Info($"EnablePathButton {enable}");
+            pathButton.gameObject.SetActive(enable);
+            pathButton.enabled = enable;
+            pathButton.interactable = enable;
+            pathButton.transform.parent.gameObject.SetActive(enable);
         }
 
         private void OnPathButton()
@@ -227,10 +227,10 @@ namespace MILELOR
         {
             // The folder may change only during version check or download; the dialog is not shown
             // in other procedures.
-            bool b1 = GameEntry.Procedure.CurrentProcedure is ProcedureCheckVersion;
-            bool b2 = GameEntry.Procedure.CurrentProcedure is ProcedureDownload;
+            bool inCheckVersion = GameEntry.Procedure.CurrentProcedure is ProcedureCheckVersion;
+            bool inDownload = GameEntry.Procedure.CurrentProcedure is ProcedureDownload;
 
-            if (!b1&&!b2)
+            if (!inCheckVersion&&!inDownload)
             {
                 return;
             }
@@ -286,10 +286,10 @@ namespace MILELOR
             }
         }
 
-        private void SetTipsVisible(bool tag)
+        private void SetTipsVisible(bool visible)
         {
-            Log.Info($"SetTipsVisible {tag}");
-            tipTextParent.SetActive(tag);
+            Log.Info($"SetTipsVisible {visible}");
+            tipTextParent.SetActive(visible);
         }
 
         private void OnCheckVersionEvent(object sender, GameFramework.Event.GameEventArgs e)
@@ -466,7 +466,7 @@ namespace MILELOR
             tipText.text = string.Format(tipTextFormat, "CD7809", "当前游戏为新版本", GameEntry.BuiltinData.VersionInfoData.VersionPublic);
         }
 
-        private void DoToweenPlay(string animation)
+        private void DOTweenPlay(string animation)
         {
             // Expects a child object named after the animation, holding a DOTweenAnimation.
             var parentTf=transform.Find(animation);
@@ -474,9 +474,9 @@ namespace MILELOR
             DG.Tweening.DOTweenAnimation animationComponent = parentTf.GetComponent<DG.Tweening.DOTweenAnimation>();
             // Stops running tweens on that component first, so open and close do not overlap.
             DG.Tweening.DOTween.Kill(animationComponent, false);
-            DG.Tweening.DOTweenAnimation[] dotweets= animationComponent.GetDOTweenAnimations();
-            if (dotweets == null) return;
-            foreach (DG.Tweening.DOTweenAnimation tween in dotweets)
+            DG.Tweening.DOTweenAnimation[] tweenAnimations= animationComponent.GetDOTweenAnimations();
+            if (tweenAnimations == null) return;
+            foreach (DG.Tweening.DOTweenAnimation tween in tweenAnimations)
             {
                 tween.tween.Play();
             }
