@@ -283,8 +283,7 @@ namespace MILELOR
                     // DirectoryErrorEvent.
                     result = false;
                     Log.Warning("删除下载文件异常 " + e.Message);
-                    DirectoryErrorEvent evt = DirectoryErrorEvent.Create();
-                    GameEntry.Event.Fire(this, evt);
+                    GameEntry.Event.Fire(this, DirectoryErrorEvent.Create());
                 }
             }
             GameEntry.Setting.SetInt(Constant.Setting.DownloadVersion, 0);
@@ -327,8 +326,7 @@ namespace MILELOR
                 {
                     result = false;
                     Log.Warning("创建下载目录异常 " + e.Message);
-                    DirectoryErrorEvent evt = DirectoryErrorEvent.Create();
-                    GameEntry.Event.Fire(this, evt);
+                    GameEntry.Event.Fire(this, DirectoryErrorEvent.Create());
                 }
             }
             return result;

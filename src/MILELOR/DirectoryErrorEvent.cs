@@ -31,8 +31,7 @@ namespace MILELOR
         {
             // Carries no data, so reusing a pooled instance with an empty Clear leaves nothing
             // stale.
-            var evt = GameFramework.ReferencePool.Acquire<DirectoryErrorEvent>();
-            return evt;
+            return GameFramework.ReferencePool.Acquire<DirectoryErrorEvent>();
         }
 
         /// <summary>

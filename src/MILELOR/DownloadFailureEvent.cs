@@ -29,8 +29,7 @@ namespace MILELOR
         public static DownloadFailureEvent Create()
         {
             // Pooled instance with no payload; the empty Clear is enough.
-            var evt = GameFramework.ReferencePool.Acquire<DownloadFailureEvent>();
-            return evt;
+            return GameFramework.ReferencePool.Acquire<DownloadFailureEvent>();
         }   
 
         /// <summary>

@@ -29,8 +29,7 @@ namespace MILELOR
         public static FileLengthEvent Create()
         {
             // Pooled and without a payload, so nothing needs resetting on reuse.
-            var evt = GameFramework.ReferencePool.Acquire<FileLengthEvent>();
-            return evt;
+            return GameFramework.ReferencePool.Acquire<FileLengthEvent>();
         }
 
         /// <summary>

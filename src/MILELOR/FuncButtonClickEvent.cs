@@ -28,8 +28,7 @@ namespace MILELOR
         public static FuncButtonClickEvent Create()
         {
             // Taken from the pool; with no fields, an empty Clear is sufficient.
-            var evt = GameFramework.ReferencePool.Acquire<FuncButtonClickEvent>();
-            return evt;
+            return GameFramework.ReferencePool.Acquire<FuncButtonClickEvent>();
         }
 
         /// <summary>

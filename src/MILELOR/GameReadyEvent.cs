@@ -29,8 +29,7 @@ namespace MILELOR
         public static GameReadyEvent Create()
         {
             // A pooled instance with no state of its own to reset.
-            var evt = GameFramework.ReferencePool.Acquire<GameReadyEvent>();
-            return evt;
+            return GameFramework.ReferencePool.Acquire<GameReadyEvent>();
         }
 
         /// <summary>

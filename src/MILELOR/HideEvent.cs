@@ -28,8 +28,7 @@ namespace MILELOR
         public static HideEvent Create()
         {
             // Reuses a pooled instance; with no fields, the empty Clear suffices.
-            var evt = GameFramework.ReferencePool.Acquire<HideEvent>();
-            return evt;
+            return GameFramework.ReferencePool.Acquire<HideEvent>();
         }
         /// <summary>
         /// 清理事件。

@@ -28,8 +28,7 @@ namespace MILELOR
         public static PathButtonEvent Create()
         {
             // Taken from the pool; with no fields, an empty Clear is sufficient.
-            var evt = GameFramework.ReferencePool.Acquire<PathButtonEvent>();
-            return evt;
+            return GameFramework.ReferencePool.Acquire<PathButtonEvent>();
         }
 
         /// <summary>
