@@ -222,9 +222,9 @@ namespace UnityEngine
         /// <summary>
         /// Finds a direct child by name.
         /// </summary>
-        public Transform Find(string n)
+        public Transform Find(string name)
         {
-            return m_Children.FirstOrDefault(child => child.gameObject.name == n);
+            return m_Children.FirstOrDefault(child => child.gameObject.name == name);
         }
     }
 
