@@ -324,7 +324,6 @@ namespace MILELOR
                 catch (ZipException exception)
                 {
                     Log.Error("解压异常 " + exception.Message);
-                    _isDecompressError = true;
                     throw;
                 }
                 // The exe path can be empty here; completion is recorded all the same and only an
@@ -380,8 +379,6 @@ namespace MILELOR
             catch (ZipException e)
             {
                 Log.Error("解压校验异常 " + e.Message);
-                // A format error in the counting pass counts as a corrupt download as well.
-                _isDecompressError = true;
                 throw;
             }
             catch (Exception e)
